@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class AdsBannerDestroy : MonoBehaviour {
+
+    public bool isDestroy = false;
+
+    private void Awake()
+    {
+        Destroy(gameObject);
+    }
+}
