@@ -76,6 +76,19 @@ public class RxPopup : MonoBehaviour
         gameObject.SetActive(false);
     }
 
+    public void OnOkPopupButton()
+    {
+        VSound.Tap();
+        if (typePopup == 2)
+        {
+            isPressedOkBtn.Value = true;
+            return;
+        }
+        var options = new ShowOptions();
+        options.resultCallback = result => getResult.OnNext(result);
+        Advertisement.Show("rewardedVideo", options);
+    }
+
     void show_add_test()
     {
         GameObject cAds = new GameObject();

@@ -18,7 +18,7 @@ public class Game : MonoBehaviour {
 	public VSharedPreferences preferences;
 	public GameMode gameMode;
 	public DataBase db;
-  public WebCamera webCamera;
+  public VWebCamera webCamera;
   public VWebCamera webCamera2;
   public DataSave dataSave;
 //----------------------------------------
@@ -133,7 +133,7 @@ public void btnChoose(int num)
 public void btnBack()
 {
   VSound.Tap();
-  gameMode.TattooHide();
+  gameMode.TattooHide(false);
   changeScreen(screenCanvasGroup[0], screenCanvasGroup[2], 1);
 }
 public void btnBack2()
@@ -309,6 +309,7 @@ public DataSave LoadProgress()
     //------
     saveData.coin = 0;
     saveData.itemLockList = new List<bool>();
+    db.itemCostList.ForEach(cost => saveData.itemLockList.Add(cost != 0));
     for (int i = 0; i < db.TattooCategories.Count; i++)
     {
       for (int k = 0; k < db.TattooCategories[i].tattooIsLockList.Count; k++)
