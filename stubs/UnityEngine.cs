@@ -52,7 +52,7 @@ namespace UnityEngine
             c.name = name;
             components.Add(c);
             foreach (var f in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
-                if (f.GetValue(c) == null && f.FieldType.IsSerializable && !f.FieldType.IsArray && f.FieldType.GetConstructor(Type.EmptyTypes) != null)
+                if (f.GetValue(c) == null && f.FieldType.IsDefined(typeof(SerializableAttribute), false) && !f.FieldType.IsArray && f.FieldType.GetConstructor(Type.EmptyTypes) != null)
                     f.SetValue(c, Activator.CreateInstance(f.FieldType));
             return c;
         }

@@ -21,7 +21,7 @@ namespace UnityEngine
         }
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-        public override string ToString() => $"({x:F1}, {y:F1})";
+        public override string ToString() => FormattableString.Invariant($"({x:F1}, {y:F1})");
     }
 
     public struct Vector3
@@ -45,7 +45,7 @@ namespace UnityEngine
         public override int GetHashCode() => (x, y, z).GetHashCode();
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-        public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
+        public override string ToString() => FormattableString.Invariant($"({x:F1}, {y:F1}, {z:F1})");
     }
 
     public struct Vector4
@@ -116,7 +116,7 @@ namespace UnityEngine
         public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public static Color white => new Color(1, 1, 1);
         public static Color green => new Color(0, 1, 0);
-        public override string ToString() => $"RGBA({r:F2}, {g:F2}, {b:F2}, {a:F2})";
+        public override string ToString() => FormattableString.Invariant($"RGBA({r:F2}, {g:F2}, {b:F2}, {a:F2})");
     }
 
     public struct Rect

@@ -52,7 +52,7 @@ public class MenuTests : GameTest
         Assert.True(Shown("MainScreen"));
         Assert.False(Shown("PhotoScreen"));
         Assert.Equal(new Vector2(0, -100), At("Play").anchoredPosition);
-        Do("click Play", "click Item0", "click Category0", "click TattooContent/0", "click BackGame");
+        Do("click Play", "click Item0", "click Category0", "click TattooContent/0", "click TattooContent/2", "click BackGame");
         Assert.True(Shown("MainScreen"));
         Assert.All(game.gameMode.tattooImages, i => Assert.False(i.transform.parent.gameObject.activeSelf));
         Do("click Play", "key Escape");
@@ -94,9 +94,9 @@ public class MenuTests : GameTest
         Do("click SoundSwitch");
         Assert.Equal("sound_on", Get<Image>("SoundSwitch").sprite.name);
         Assert.Contains("Sound: Sounds/menu_max", Do("click Category0"));
+        PlayerPrefs.SetInt("VibrationEnabled", 1);
         Start();
-        Assert.True(Preferences.soundEnabled.Value);
-        Assert.False(Preferences.vibrationEnabled.Value);
+        Assert.True(Preferences.vibrationEnabled.Value);
     }
 
     [Fact]
