@@ -49,7 +49,6 @@ namespace UniRx
         }
 
         public IDisposable Subscribe(IObserver<T> observer) { observer.OnNext(value); return changed.Subscribe(observer); }
-        public override string ToString() => value?.ToString();
     }
 
     [Serializable] public class BoolReactiveProperty : ReactiveProperty<bool> { public BoolReactiveProperty() { } public BoolReactiveProperty(bool v) : base(v) { } }

@@ -35,7 +35,6 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)components[0];
-        public GameObject gameObject => this;
         public bool activeSelf => self;
         public bool activeInHierarchy => self && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public void SetActive(bool value) { if (self == value) return; self = value; Engine.Refresh(this); }
@@ -65,7 +64,6 @@ namespace UnityEngine
         public Transform transform => gameObject.transform;
         internal override bool Alive => !destroyed && !gameObject.destroyed;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
     }
 
     public class Behaviour : Component { }
@@ -93,7 +91,7 @@ namespace UnityEngine
         public Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
 
-        public Transform parent { get => parentT; set => SetParent(value); }
+        public Transform parent => parentT;
 
         public void SetParent(Transform p, bool worldPositionStays = true)
         {
