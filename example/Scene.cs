@@ -196,7 +196,7 @@ public class Scene
     Button Button(string name, GameObject parent, float x, float y, Action onClick)
     {
         var g = Make(name, parent.transform, x, y, 150, 150);
-        g.AddComponent<Image>().sprite = Art(name, White(100, 100));
+        g.AddComponent<Image>().sprite = Art(name, iconArt);
         var button = g.AddComponent<Button>();
         if (onClick != null) button.onClick.AddListener(onClick);
         return button;
