@@ -294,7 +294,7 @@ public class Scene
     {
         var g = Find(path);
         var e = new PointerEventData { pointerId = id, position = point };
-        var pressed = new PointerEventData { pointerId = id, position = fingers.GetValueOrDefault(id, point) };
+        var pressedAt = fingers.GetValueOrDefault(id, point);
         Input.mousePosition = point;
         fingers[id] = point;
         if (kind == "down")
@@ -305,7 +305,7 @@ public class Scene
         else if (kind == "move")
         {
             // The drag begins where the finger was, as past Unity's small drag threshold.
-            if (dragging.Add(id)) foreach (var h in g.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(pressed);
+            if (dragging.Add(id)) foreach (var h in g.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(new PointerEventData { pointerId = id, position = pressedAt });
             foreach (var h in g.GetComponents<IDragHandler>()) h.OnDrag(e);
         }
         else

@@ -170,7 +170,7 @@ namespace UnityEngine
             var key = (c.GetType(), message);
             if (!methods.TryGetValue(key, out var m))
                 methods[key] = m = c.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-            Catch(() => { try { m?.Invoke(c, null); } catch (TargetInvocationException e) { throw e.InnerException; } });
+            if (m != null) Catch(() => m.Invoke(c, BindingFlags.DoNotWrapExceptions, null, null, null));
         }
 
         internal static void Catch(Action a)
