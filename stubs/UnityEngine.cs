@@ -245,6 +245,7 @@ namespace UnityEngine
         internal static void DestroyNow(Object o)
         {
             if (o.destroyed) return;
+            if (!(o is GameObject || o is Component)) { o.destroyed = true; return; }
             var g = o as GameObject;
             if (g != null) foreach (var t in g.transform.children.ToArray()) DestroyNow(t.gameObject);
             foreach (var c in g != null ? g.components.ToArray() : new[] { (Component)o })

@@ -22,6 +22,10 @@ public class PhotoTests : GameTest
         Assert.True(game.webCamera2.isPlaying.Value);
         Do("click SwitchCam");
         Assert.Equal("front", ((WebCamTexture)Get<RawImage>("WebCamera").texture).deviceName);
+        var first = frame.sprite;
+        Do("click Camera");
+        Assert.False(first.texture);
+        Assert.True(frame.sprite && frame.sprite != first);
     }
 
     [Fact]

@@ -60,6 +60,8 @@ public class TattooTests : GameTest
         Do(OpenCategory0, "click TattooContent/0", "down Tattoo1 0 540 1160", "move Tattoo1 0 640 1060", "up Tattoo1 0");
         var tattoo = At("Tattoo1");
         Assert.Equal(new Vector3(640, 1060), tattoo.position);
+        Do("down Tattoo1 0 640 1060", "move Tattoo1 0 740 1060", "down Tattoo1 1 940 1060", "move Tattoo1 1 940 1060", "up Tattoo1 1", "up Tattoo1 0");
+        Assert.Equal(new Vector3(740, 1060), tattoo.position);
         Do("down Tattoo1 0 540 1060", "down Tattoo1 1 740 1060", "move Tattoo1 0 540 1060", "move Tattoo1 1 740 1260");
         Assert.Equal(45, tattoo.localRotation.eulerAngles.z, 1);
         Assert.Equal(2, tattoo.localScale.x, 3);

@@ -29,6 +29,7 @@ public class PhotoMode : MonoBehaviour {
     public List<Sprite> blueBtnSprites;
     public Color blueFilterColor;
     CompositeDisposable disRead;
+    Sprite photoSprite;
 
 	void Update () {
         okBtn.gameObject.SetActive((isPhoto.Value || frame.gameObject.activeInHierarchy) && !game.webCamera2.isPlaying.Value);
@@ -179,7 +180,12 @@ public class PhotoMode : MonoBehaviour {
   IEnumerator  Create(Texture2D texture)
     {
         yield return new WaitForEndOfFrame();
-        frame.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0,0));
+        if (photoSprite)
+        {
+            Destroy(photoSprite.texture);
+            Destroy(photoSprite);
+        }
+        frame.sprite = photoSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0,0));
         frame.gameObject.SetActive(true);
     }
 

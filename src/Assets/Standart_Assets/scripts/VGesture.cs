@@ -88,6 +88,11 @@ public class VGesture : MonoBehaviour, IPointerDownHandler, IDragHandler, IPoint
         if (e.pointerId == 1)
         {
             pointsStartV3[1] = Pos(e);
+            if (pointsStartV3[0] != Vector3.zero)
+            {
+                transformDownPosition += pointsV3[0] - pointsStartV3[0];
+                pointsStartV3[0] = pointsV3[0];
+            }
         }
     }
 
