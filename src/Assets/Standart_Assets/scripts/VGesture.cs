@@ -47,21 +47,19 @@ public class VGesture : MonoBehaviour, IPointerDownHandler, IDragHandler, IPoint
         editTrans = transform;
     }
 
-    public void OnPointerDown(PointerEventData eventData)
+    public void OnPointerDown(PointerEventData e)
     {
-        var e = eventData;
-
         if (isMultMode && e.pointerId==0 && Input.touchCount<2) 
         {
             var transList = FindObjectsOfType<VGesture>().ToList();
-            var dis = 1000f;
+            var distance = 1000f;
             Transform nearTrans = null;
             var p = Pos(e);
             for (int i = 0; i < transList.Count; i++)
             {
-                if (Vector3.Distance(p, transList[i].transform.position) < dis)
+                if (Vector3.Distance(p, transList[i].transform.position) < distance)
                 {
-                    dis = Vector3.Distance(p, transList[i].transform.position);
+                    distance = Vector3.Distance(p, transList[i].transform.position);
                     nearTrans = transList[i].transform;
                 }
             }
@@ -75,9 +73,8 @@ public class VGesture : MonoBehaviour, IPointerDownHandler, IDragHandler, IPoint
         countTouchEvent.OnNext(Input.touchCount);
     }
 
-    public void OnBeginDrag(PointerEventData eventData)
+    public void OnBeginDrag(PointerEventData e)
     {
-        var e = eventData;
         if (e.pointerId == 0)
         {
             pointsStartV3[0] = Pos(e);
@@ -96,10 +93,8 @@ public class VGesture : MonoBehaviour, IPointerDownHandler, IDragHandler, IPoint
         }
     }
 
-    public void OnDrag(PointerEventData data)
+    public void OnDrag(PointerEventData e)
     {
-        var e = data;
-
         if (e.pointerId == 0)
         {
             pointsV3[0] = Pos(e);
@@ -161,10 +156,8 @@ public class VGesture : MonoBehaviour, IPointerDownHandler, IDragHandler, IPoint
         });
     }
 
-    public void OnEndDrag(PointerEventData eventData)
+    public void OnEndDrag(PointerEventData e)
     {
-        var e = eventData;
-
         if (e.pointerId == 0)
         {
             pointsV3[0] = Vector3.zero;
