@@ -92,7 +92,7 @@ public class GameMode : MonoBehaviour
             selectRect.DORotate(tattooImage.rectTransform.parent.rotation.eulerAngles, timeMove);
             selectRect.DOMove(tattooImage.rectTransform.position, timeMove);
 
-            var widthHeight = (float)tattooImage.sprite.texture.width / (float)tattooImage.sprite.texture.height;
+            var widthHeight = (float)tattooImage.sprite.texture.width / tattooImage.sprite.texture.height;
 
 
             var v2 = new Vector2(400, 500)*tattooImage.rectTransform.parent.localScale.x;
@@ -215,7 +215,7 @@ public class GameMode : MonoBehaviour
 
             var lockObj = VLab.findChildObj(o.transform, "lockTattoo");
 
-            lockObj.SetActive(PlayerPrefs.GetInt("item_" + categoryNum + "_" + i, 0) != 0 ? true : false);
+            lockObj.SetActive(PlayerPrefs.GetInt("item_" + categoryNum + "_" + i, 0) != 0);
             var ii = i;
             b.OnClickAsObservable().Subscribe(_ =>
             {
@@ -231,7 +231,7 @@ public class GameMode : MonoBehaviour
 
                         PlayerPrefs.SetInt("item_" + categoryNum + "_" + ii, 0);
                         game.SaveProgress(game.dataSave);
-                        lockObj.SetActive(PlayerPrefs.GetInt("item_" + categoryNum + "_" + ii, 0) != 0 ? true : false);
+                        lockObj.SetActive(PlayerPrefs.GetInt("item_" + categoryNum + "_" + ii, 0) != 0);
 
                     }).AddTo(game.adsDisposible);
                 }

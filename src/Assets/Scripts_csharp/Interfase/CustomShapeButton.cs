@@ -18,7 +18,7 @@ public class CustomShapeButton : MonoBehaviour, ICanvasRaycastFilter
         _sprite = _image.sprite;
         RectTransform t = (RectTransform)transform;
         Vector2 localPositon;
-        RectTransformUtility.ScreenPointToLocalPointInRectangle((RectTransform)transform, sp, eventCamera, out localPositon);
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(t, sp, eventCamera, out localPositon);
         Vector2 relativePosition = new Vector2(localPositon.x + t.pivot.x * t.rect.width, localPositon.y + t.pivot.y * t.rect.height);
         Rect spriteRect = _sprite.textureRect;
         Rect rect = t.rect;
