@@ -64,9 +64,9 @@ public class Game : MonoBehaviour {
 		//------------btn--------------------------------
 		//-----------------------------------------------
 
-		for (int __i = 0; __i < btnChooseList.Count; __i++)
+		for (int index = 0; index < btnChooseList.Count; index++)
 		{
-			var i = __i;
+			var i = index;
 			btnChooseList [i].OnClickAsObservable().Subscribe(_=>{
 				btnChoose(i);
 			}).AddTo(this);
@@ -169,7 +169,7 @@ public void changeScreen(CanvasGroup show, CanvasGroup hide, int mode = 0) // 1 
         });
         break;
            case 2: // Move
-        var toLeft = (screenCanvasGroup.FindIndex(x => x == show) > screenCanvasGroup.FindIndex(x => x == hide)) ? true: false;
+        var toLeft = screenCanvasGroup.FindIndex(x => x == show) > screenCanvasGroup.FindIndex(x => x == hide);
                 show.transform.localPosition = new Vector3(mainCanvasRect.rect.width * (toLeft ? 1 : (-1)), 0);
                 show.gameObject.SetActive(true);
                 show.transform.DOLocalMoveX(0, .5f);
