@@ -77,9 +77,9 @@ public class ScrollStepWithButton : MonoBehaviour {
     {
         VSound.Play(isLeft ? "swoosh_lf" : "swoosh_rt");
         float sizeStep = showItemCount * (itemSize + layoutGroup.spacing);
-        float sizeStep2 = -rect.anchoredPosition.x;//смещение ленты от нуля
-        float f = sizeStep2 % (itemSize + layoutGroup.spacing);
-        float posX = -f + sizeStep2 + (isLeft ? -sizeStep : sizeStep);
+        float offset = -rect.anchoredPosition.x;//смещение ленты от нуля
+        float f = offset % (itemSize + layoutGroup.spacing);
+        float posX = -f + offset + (isLeft ? -sizeStep : sizeStep);
 
         xRectPos.Value = posX + UnityEngine.Random.Range(0f,0.0001f);
 
